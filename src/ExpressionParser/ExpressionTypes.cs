@@ -19,6 +19,13 @@ namespace ExpressionParser
 		TT_OPERAND
 	}
 
+	/// <summary>
+	/// What the operators take and give back; Operand holds the name and the value.
+	/// </summary>
+	public interface IOperand
+	{
+	}
+
 	// Operation interfaces
 	public interface IArithmeticOperations
 	{

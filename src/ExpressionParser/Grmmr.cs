@@ -1,4 +1,6 @@
 using System;
+using System.Collections;
+using System.Text.RegularExpressions;
 
 namespace ExpressionParser
 {
@@ -199,6 +201,179 @@ namespace ExpressionParser
 				case "||": return ((ILogicalOperations)lhs).OR(rhs);
 			}
 			throw new RPN_Exception("Unsupported Logical operation " + m_szOperator);
+		}
+	}
+
+	/// <summary>
+	/// An operand whose Value is a long. Arithmetic gives a new LongOperand, and a comparison a
+	/// BoolOperand that the logical operators can take.
+	/// </summary>
+	public class LongOperand : Operand, IArithmeticOperations, IComparisonOperations
+	{
+		public LongOperand(string szVarName, object varValue)
+			: base(szVarName, varValue)
+		{
+		}
+
+		public LongOperand(string szVarName)
+			: base(szVarName)
+		{
+		}
+
+		/// <summary>
+		/// A number sets Value. With bFormula any other text is a variable, bound when the
+		/// expression is evaluated; without it the text is an RPN_Exception.
+		/// </summary>
+		public override void ExtractAndSetValue(string szValue, bool bFormula)
+		{
+			long lValue;
+			if (long.TryParse(szValue, out lValue))
+				m_VarValue = lValue;
+			else if (!bFormula)
+				throw new RPN_Exception("Invalid number : " + szValue);
+		}
+
+		private long LongValue
+		{
+			get { return Convert.ToInt64(m_VarValue); }
+		}
+
+		/// <summary>
+		/// The right side must be a long too; anything else is an RPN_Exception.
+		/// </summary>
+		private static long RhsValue(IOperand rhs)
+		{
+			if (!(rhs is LongOperand))
+				throw new RPN_Exception("Argument invalid in LongOperand - Invalid Expression : rhs");
+			return ((LongOperand)rhs).LongValue;
+		}
+
+		private static IOperand Result(long lValue)
+		{
+			return new LongOperand(lValue.ToString(), lValue);
+		}
+
+		private static IOperand Result(bool bValue)
+		{
+			return new BoolOperand(bValue.ToString(), bValue);
+		}
+
+		public IOperand Plus(IOperand rhs) { return Result(LongValue + RhsValue(rhs)); }
+		public IOperand Minus(IOperand rhs) { return Result(LongValue - RhsValue(rhs)); }
+		public IOperand Multiply(IOperand rhs) { return Result(LongValue * RhsValue(rhs)); }
+		public IOperand Divide(IOperand rhs) { return Result(LongValue / RhsValue(rhs)); }
+		public IOperand Modulo(IOperand rhs) { return Result(LongValue % RhsValue(rhs)); }
+
+		public IOperand EqualTo(IOperand rhs) { return Result(LongValue == RhsValue(rhs)); }
+		public IOperand NotEqualTo(IOperand rhs) { return Result(LongValue != RhsValue(rhs)); }
+		public IOperand LessThan(IOperand rhs) { return Result(LongValue < RhsValue(rhs)); }
+		public IOperand LessThanOrEqualTo(IOperand rhs) { return Result(LongValue <= RhsValue(rhs)); }
+		public IOperand GreaterThan(IOperand rhs) { return Result(LongValue > RhsValue(rhs)); }
+		public IOperand GreaterThanOrEqualTo(IOperand rhs) { return Result(LongValue >= RhsValue(rhs)); }
+	}
+
+	/// <summary>
+	/// An operand whose Value is a bool: what a comparison gives, and what && and || take.
+	/// </summary>
+	public class BoolOperand : Operand, ILogicalOperations
+	{
+		public BoolOperand(string szVarName, object varValue)
+			: base(szVarName, varValue)
+		{
+		}
+
+		public override void ExtractAndSetValue(string szValue, bool bFormula)
+		{
+			bool bValue;
+			if (bool.TryParse(szValue, out bValue))
+				m_VarValue = bValue;
+			else if (!bFormula)
+				throw new RPN_Exception("Invalid boolean : " + szValue);
+		}
+
+		private static bool RhsValue(IOperand rhs)
+		{
+			if (!(rhs is BoolOperand))
+				throw new RPN_Exception("Argument invalid in BoolOperand - Invalid Expression : rhs");
+			return (bool)((BoolOperand)rhs).Value;
+		}
+
+		public IOperand OR(IOperand rhs)
+		{
+			bool bValue = (bool)m_VarValue | RhsValue(rhs);
+			return new BoolOperand(bValue.ToString(), bValue);
+		}
+
+		public IOperand AND(IOperand rhs)
+		{
+			bool bValue = (bool)m_VarValue & RhsValue(rhs);
+			return new BoolOperand(bValue.ToString(), bValue);
+		}
+	}
+
+	public class OperatorHelper
+	{
+		static string[] m_szArithmeticOps = { "+", "-", "*", "/", "%" };
+		// Two-character operators come before their one-character prefixes in the pattern.
+		static string[] m_szComparisonOps = { "==", "!=", "<=", ">=", "<", ">" };
+		static string[] m_szLogicalOps = { "&&", "||" };
+
+		/// <summary>
+		/// One capturing group holding the chosen types' operators and the brackets, so that
+		/// Regex.Split keeps them as tokens.
+		/// </summary>
+		static public string GetOperatorsRegEx(ExpressionType exType)
+		{
+			ArrayList alOps = new ArrayList();
+			if ((exType & ExpressionType.ET_COMPARISON) != 0)
+				alOps.AddRange(m_szComparisonOps);
+			if ((exType & ExpressionType.ET_LOGICAL) != 0)
+				alOps.AddRange(m_szLogicalOps);
+			if ((exType & ExpressionType.ET_ARITHMETIC) != 0)
+				alOps.AddRange(m_szArithmeticOps);
+			alOps.Add("(");
+			alOps.Add(")");
+
+			string[] szarrEscaped = new string[alOps.Count];
+			for (int i = 0; i < alOps.Count; i++)
+				szarrEscaped[i] = Regex.Escape((string)alOps[i]);
+			return "(" + string.Join("|", szarrEscaped) + ")";
+		}
+
+		static public bool IsOperator(string szToken)
+		{
+			return Array.IndexOf(m_szArithmeticOps, szToken) >= 0
+				|| Array.IndexOf(m_szComparisonOps, szToken) >= 0
+				|| Array.IndexOf(m_szLogicalOps, szToken) >= 0;
+		}
+
+		static public Operator CreateOperator(string szToken)
+		{
+			if (Array.IndexOf(m_szArithmeticOps, szToken) >= 0)
+				return new ArithmeticOperator(szToken);
+			if (Array.IndexOf(m_szComparisonOps, szToken) >= 0)
+				return new ComparisonOperator(szToken);
+			if (Array.IndexOf(m_szLogicalOps, szToken) >= 0)
+				return new LogicalOperator(szToken);
+			throw new RPN_Exception("Unknown operator : " + szToken);
+		}
+
+		/// <summary>
+		/// Higher binds tighter: * / % over + - over comparisons over && over ||.
+		/// </summary>
+		static public int Precedence(string szOperator)
+		{
+			switch (szOperator)
+			{
+				case "*":
+				case "/":
+				case "%": return 5;
+				case "+":
+				case "-": return 4;
+				case "&&": return 2;
+				case "||": return 1;
+			}
+			return 3;
 		}
 	}
 }

@@ -5,8 +5,8 @@ using System.Drawing.Imaging;
 using System.Resources;
 using System.Runtime.CompilerServices;
 using System.Xml;
-using HekkusNetPpc;
-using GXGraphics;
+using HekkusNet;
+using GXGraphicsLibrary;
 
 namespace ncircle
 {

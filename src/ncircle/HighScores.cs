@@ -3,7 +3,7 @@ using System.Collections;
 using System.Drawing;
 using System.Reflection;
 using System.Windows.Forms;
-using HekkusNetPpc;
+using HekkusNet;
 
 namespace ncircle
 {

@@ -1,5 +1,5 @@
 using Microsoft.WindowsCE.Forms;
-using HekkusNetPpc;
+using HekkusNet;
 using System.Drawing.Imaging;
 using System.Timers;
 using System.Windows.Forms;

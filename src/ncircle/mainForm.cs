@@ -8,7 +8,7 @@ using System.Windows.Forms;
 using Microsoft.WindowsCE.Forms;
 using System.IO;
 using OpenNETCF.Win32;				        // for app registry key
-using GXGraphics;    		                // custom Pocket PC graphics library
+using GXGraphicsLibrary;    		        // custom Pocket PC graphics library
 using ExpressionParser;                     // for RPN converter
 
 namespace ncircle
@@ -30,6 +30,17 @@ namespace ncircle
 			post,
 			inplay,
 			exit
+		}
+
+		/// <summary>
+		/// Slots of the high-score screen's buttons.
+		/// </summary>
+		public enum menuArray
+		{
+			exitBtn,
+			playBtn,
+			titleBtn,
+			gameList
 		}
 		
 		private RegistryKey registryKey;
@@ -71,7 +82,7 @@ namespace ncircle
 			grfx = this.CreateGraphics();
 			
 			// paths
-			appPath = Path.GetDirectoryName( Assembly.GetExecutingAssembly().GetName().CodeBase );
+			appPath = Path.GetDirectoryName( Assembly.GetExecutingAssembly().Location );
 			// streamReader expects path with trailing slash
 			appPath = appPath + "\\";
 			
@@ -95,12 +106,13 @@ namespace ncircle
 		private void InitializeComponent()
 		{
 			this.BackColor = Color.Black;
+			this.ClientSize = new System.Drawing.Size(240, 320);
 			this.ControlBox = false;
 			this.MaximizeBox = false;
 			this.MinimizeBox = false;
 			this.Text = "ncircle";
 			this.Closing += new System.ComponentModel.CancelEventHandler(this.mainForm_Closing);
-			this.Load += new System.EventHandler(this.mainForm_Load);
+			this.Shown += new System.EventHandler(this.mainForm_Load);
 		}
 		#endregion
 
@@ -253,6 +265,7 @@ namespace ncircle
 					Assembly thisAssembly = Assembly.GetExecutingAssembly();
 					Bitmap bitmap = new Bitmap(thisAssembly.GetManifestResourceStream ("ncircle.graphics." + imgName + ".png"));
 					grfx.DrawImage(bitmap, 3, 3);
+					Application.DoEvents();
 					// Blocks the UI thread for 1.5 seconds so the label stays visible.
 					System.Threading.Thread.Sleep(1500);		// label
 					
@@ -614,6 +627,7 @@ namespace ncircle
 					Assembly thisAssembly = Assembly.GetExecutingAssembly();
 					Bitmap exitPic = new Bitmap(thisAssembly.GetManifestResourceStream ("ncircle.graphics.exit.png"));
 					grfx.DrawImage(exitPic, 0, 0);
+					Application.DoEvents();
 
 					this.gameSettings.Save();
 					
@@ -633,6 +647,7 @@ namespace ncircle
 				Assembly thisAssembly = Assembly.GetExecutingAssembly();
 				Bitmap exitPic = new Bitmap(thisAssembly.GetManifestResourceStream ("ncircle.graphics.exit.png"));
 				grfx.DrawImage(exitPic, 0, 0);
+				Application.DoEvents();
 				
 				System.Threading.Thread.Sleep(3000);
 		
