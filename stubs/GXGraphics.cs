@@ -151,9 +151,15 @@ namespace GXGraphicsLibrary
 	{
 		private Bitmap image;
 
+		/// <summary>
+		/// Kept as 32-bit ARGB, so that pixels of a source key colour draw as transparent.
+		/// </summary>
 		public GXBitmap(Stream stream, GXGraphics gx)
 		{
-			image = new Bitmap(stream);
+			using (Bitmap loaded = new Bitmap(stream))
+			{
+				image = new Bitmap(loaded);
+			}
 		}
 
 		public GXBitmap(int width, int height)
