@@ -10,10 +10,6 @@ namespace ExpressionParser
 	/// </summary>
 	public class RPNParser
 	{
-		public RPNParser()
-		{
-		}
-
 		/// <summary>
 		/// Operators of equal precedence go left to right; brackets come first. Each operand is
 		/// made with OperandHelper for varType, so an unhandled type throws RPN_Exception.
