@@ -215,11 +215,6 @@ namespace ExpressionParser
 		{
 		}
 
-		public LongOperand(string szVarName)
-			: base(szVarName)
-		{
-		}
-
 		/// <summary>
 		/// A number sets Value. With bFormula any other text is a variable, bound when the
 		/// expression is evaluated; without it the text is an RPN_Exception.
@@ -273,7 +268,8 @@ namespace ExpressionParser
 	}
 
 	/// <summary>
-	/// An operand whose Value is a bool: what a comparison gives, and what && and || take.
+	/// An operand whose Value is a bool: what a comparison gives, and what the logical operators
+	/// take.
 	/// </summary>
 	public class BoolOperand : Operand, ILogicalOperations
 	{
@@ -282,13 +278,12 @@ namespace ExpressionParser
 		{
 		}
 
+		/// <summary>
+		/// Comparisons make a BoolOperand; none is read from the expression's text.
+		/// </summary>
 		public override void ExtractAndSetValue(string szValue, bool bFormula)
 		{
-			bool bValue;
-			if (bool.TryParse(szValue, out bValue))
-				m_VarValue = bValue;
-			else if (!bFormula)
-				throw new RPN_Exception("Invalid boolean : " + szValue);
+			throw new RPN_Exception("Invalid operand : " + szValue);
 		}
 
 		private static bool RhsValue(IOperand rhs)
