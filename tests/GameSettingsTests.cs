@@ -73,14 +73,20 @@ namespace ncircle.Tests
 			Assert.Empty(Names(form, Game.GameType.standard));
 			Assert.Equal("", form.gameSettings.GetSetting("Theme"));
 
-			File.WriteAllText(form.SettingsPath, "<GameSettings><Environment><Theme>red");
-			TestForm broken = new TestForm();
-			broken.gameSettings = new GameSettings(form.SettingsPath, broken);
-			Assert.Equal("gold", broken.gameTheme);
-			Assert.Equal(-1, broken.gameSettings.GetLowestScore(Game.GameType.mayhem));
-			broken.gameSettings.InsertScore(Game.GameType.mayhem, "m", 1, 10);
-			Assert.Single(broken.gameSettings.GetAllScores(Game.GameType.mayhem));
-			broken.Dispose();
+			string[] files = { "<GameSettings><Environment><Theme>red", "<GameSettings><Environment><Theme>red</Theme></Environment></GameSettings>" };
+			foreach (string text in files)
+			{
+				File.WriteAllText(form.SettingsPath, text);
+				TestForm broken = new TestForm();
+				broken.gameSettings = new GameSettings(form.SettingsPath, broken);
+				Assert.Equal("gold", broken.gameTheme);
+				Assert.Equal(-1, broken.gameSettings.GetLowestScore(Game.GameType.mayhem));
+				broken.gameSettings.InsertScore(Game.GameType.mayhem, "m", 1, 10);
+				Assert.Single(broken.gameSettings.GetAllScores(Game.GameType.mayhem));
+				broken.gameSettings.InsertScore(Game.GameType.standard, "s", 1, 10);
+				Assert.Single(broken.gameSettings.GetAllScores(Game.GameType.standard));
+				broken.Dispose();
+			}
 		}
 	}
 }

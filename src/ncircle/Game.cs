@@ -455,7 +455,7 @@ namespace ncircle
 			}
 			
 			//Now get the orientation of the new tile and set orient to a straight line if needed
-			int orient = (id == 0) ? (int)Math.Ceiling((double)random.Next(1,5)) : (int)Math.Ceiling((double)random.Next(1,2));	
+			int orient = (id == 0) ? (int)Math.Ceiling((double)random.Next(1,5)) : (int)Math.Ceiling((double)random.Next(1,3));	
 
 			//Now create the new Tile
 			tiles[i,j] = new Tile(id,myX,myY,i,j,orient,newSpot != 0,locked,this);
@@ -1407,6 +1407,7 @@ namespace ncircle
 						gx.DrawBitmap(p.X+topx , p.Y+topy , new Rectangle(p.imgSource,0,prizeSize,prizeSize),prizeImage);
 					}
 				}
+				gx.ClearDrawModes(GXGraphics.DrawFlags.TransKeyEnabled);
 			
 			gx.EndDraw();
 		}
@@ -1439,10 +1440,16 @@ namespace ncircle
 		
 					Assembly assem = Assembly.GetExecutingAssembly();
 					Stream p = assem.GetManifestResourceStream("ncircle.graphics.ncircle.bmp");
-					gx.DrawBitmap(80,104,new GXBitmap(p,gx));
+					GXBitmap pauseImage = new GXBitmap(p,gx);
+					gx.DrawBitmap(80,104,pauseImage);
+					pauseImage.Dispose();
+					p.Close();
 		
 					p = assem.GetManifestResourceStream("ncircle.graphics." + tileTheme + ".pause_d.bmp");
-					gx.DrawBitmap(gameControlBtns[0].X,gameControlBtns[0].Y,new GXBitmap(p,gx));
+					pauseImage = new GXBitmap(p,gx);
+					gx.DrawBitmap(gameControlBtns[0].X,gameControlBtns[0].Y,pauseImage);
+					pauseImage.Dispose();
+					p.Close();
 					
 					gx.EndDraw();
 				}
@@ -1458,7 +1465,10 @@ namespace ncircle
 			gx.BeginDraw();
 			// draw the background grid image
 			Stream p = Assembly.GetExecutingAssembly().GetManifestResourceStream("ncircle.graphics." + tileTheme + ".gamescreen.bmp");
-			gx.DrawBitmap(0,0,new GXBitmap(p,gx));
+			GXBitmap background = new GXBitmap(p,gx);
+			gx.DrawBitmap(0,0,background);
+			background.Dispose();
+			p.Close();
 			gx.DrawBitmap(0,spacing*boardHeight+topx,scoreBoard);
 
 			//Now draw the tiles
@@ -1500,10 +1510,16 @@ namespace ncircle
 				
 				Assembly assem = Assembly.GetExecutingAssembly();
 				p = assem.GetManifestResourceStream("ncircle.graphics.ncircle.bmp");
-				gx.DrawBitmap(80,104,new GXBitmap(p,gx));
+				GXBitmap pauseImage = new GXBitmap(p,gx);
+				gx.DrawBitmap(80,104,pauseImage);
+				pauseImage.Dispose();
+				p.Close();
 
 				p = assem.GetManifestResourceStream("ncircle.graphics." + tileTheme + ".pause_d.bmp");
-				gx.DrawBitmap(gameControlBtns[0].X,gameControlBtns[0].Y,new GXBitmap(p,gx));
+				pauseImage = new GXBitmap(p,gx);
+				gx.DrawBitmap(gameControlBtns[0].X,gameControlBtns[0].Y,pauseImage);
+				pauseImage.Dispose();
+				p.Close();
 			}
 			gx.EndDraw();
 		}
@@ -1818,7 +1834,10 @@ namespace ncircle
 		
 						Assembly assem = Assembly.GetExecutingAssembly();
 						Stream file = assem.GetManifestResourceStream("ncircle.graphics." + tileTheme + ".pause_d.bmp");
-						gx.DrawBitmap(gameControlBtns[0].X,gameControlBtns[0].Y,new GXBitmap(file,gx));
+						GXBitmap pauseImage = new GXBitmap(file,gx);
+						gx.DrawBitmap(gameControlBtns[0].X,gameControlBtns[0].Y,pauseImage);
+						pauseImage.Dispose();
+						file.Close();
 						gx.EndDraw();
 					}
 					break;
@@ -1889,6 +1908,7 @@ namespace ncircle
 					skullSound.Dispose();
 					spinSound.Dispose();
 					alarmSound.Dispose();
+					unlockSound.Dispose();
 					
 					Sound = null;
 					
@@ -1900,6 +1920,7 @@ namespace ncircle
 					skullSound = null;
 					spinSound = null;
 					alarmSound = null;
+					unlockSound = null;
 				}
 			}
 			disposed = true;

@@ -40,6 +40,11 @@ namespace ncircle
 
                 xmlSettingsNode = document.DocumentElement.ChildNodes[0];
                 xmlScoresNode = document.DocumentElement.ChildNodes[1];
+                // The indexer gives null past the end, so a file with one section throws here.
+                if (xmlScoresNode == null)
+                {
+                    throw new XmlException("The settings file has no high score section.");
+                }
 
                 // Files with only two sections get an empty mayhem table. It is written out on the
                 // next Save.

@@ -197,8 +197,10 @@ namespace ncircle
                                 GraphicsUnit.Pixel,
                                 imgAttributes);
 
-            // Only the per-screen picture is released here. The fixed bitmaps live until Dispose.
+            // Only the per-screen picture and attributes are released here. The fixed bitmaps live
+            // until Dispose.
             helpGraphic.Dispose();
+            imgAttributes.Dispose();
         }
 
         /// <summary>
@@ -242,7 +244,7 @@ namespace ncircle
         }
 
         /// <summary>
-        /// Releases the four bitmaps loaded in the constructor.
+        /// Releases the four bitmaps loaded in the constructor, and the font and brush.
         /// </summary>
         public void Dispose()
         {
@@ -251,6 +253,8 @@ namespace ncircle
             nextBtn.Dispose();
             backBtn.Dispose();
             closeBtn.Dispose();
+            helpFont.Dispose();
+            helpBrush.Dispose();
         }
     }
 }

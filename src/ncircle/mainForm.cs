@@ -199,6 +199,7 @@ namespace ncircle
 			grfx.DrawImage(imgTitleMenu, new Rectangle(0,276,imgTitleMenu.Width,imgTitleMenu.Height),0 ,0 ,imgTitleMenu.Width,imgTitleMenu.Height,
 				GraphicsUnit.Pixel, imageAttr);
 			imgTitleMenu.Dispose();
+			imageAttr.Dispose();
 		}
 
 		private void doGame()
@@ -265,6 +266,7 @@ namespace ncircle
 					Assembly thisAssembly = Assembly.GetExecutingAssembly();
 					Bitmap bitmap = new Bitmap(thisAssembly.GetManifestResourceStream ("ncircle.graphics." + imgName + ".png"));
 					grfx.DrawImage(bitmap, 3, 3);
+					bitmap.Dispose();
 					Application.DoEvents();
 					// Blocks the UI thread for 1.5 seconds so the label stays visible.
 					System.Threading.Thread.Sleep(1500);		// label
@@ -502,17 +504,20 @@ namespace ncircle
 				// only the title screen need be redrawn
 				Bitmap imgSplash = new Bitmap(thisAssembly.GetManifestResourceStream ("ncircle.graphics.splash.jpg"));
 				grfx.DrawImage(imgSplash, 0, 0);
+				imgSplash.Dispose();
 				Bitmap imgTitleMenu = new Bitmap(thisAssembly.GetManifestResourceStream ("ncircle.graphics.title_menu.png"));
 				ImageAttributes imageAttr = new ImageAttributes();
 				imageAttr.SetColorKey(Color.Black, Color.Black);
 				grfx.DrawImage(imgTitleMenu, new Rectangle(0,276,imgTitleMenu.Width,imgTitleMenu.Height),0 ,0 ,imgTitleMenu.Width,imgTitleMenu.Height,
 					GraphicsUnit.Pixel, imageAttr);
 				imgTitleMenu.Dispose();
+				imageAttr.Dispose();
 			}
 			else if(nonGameState == NonGameState.exit)
 			{
 				Bitmap exitPic = new Bitmap(thisAssembly.GetManifestResourceStream ("ncircle.graphics.exit.png"));
 				grfx.DrawImage(exitPic, 0, 0);
+				exitPic.Dispose();
 			}
 			else if(nonGameState == NonGameState.menu)
 			{
