@@ -429,17 +429,17 @@ namespace ncircle
 				//now assign wether or not this new tile is a "locked"
 				if(level >= lockedTileLevel && i > 0 && i < boardWidth - 1 && j < boardHeight - 1 && lockedCount < lockedAllowed && id != 2)
 				{
-					bool minusculeAndRidiculous = true;
+					bool noLockInColumn = true;
 					// At most one locked tile per column.
 					for(int k = 0; k < boardHeight; k++)
 					{
 						if(tiles[i,k] != null && tiles[i,k].immovable)
 						{
-							minusculeAndRidiculous = false;
+							noLockInColumn = false;
 							break;
 						}
 					}
-					if(minusculeAndRidiculous)
+					if(noLockInColumn)
 					{
 						int randLockFactor = (loopBonus-level < 3) ? 3 : loopBonus-level;
 						// The chance is 1 in max(3, 10 - level): 1 in 5 at level 5, and 1 in 3
@@ -538,11 +538,11 @@ namespace ncircle
 			bool foundMatch = false;
 			for(int r = 0; r < checkSet.Count && !foundMatch; r++)
 			{
-				int[] pairmoe = (int[])checkSet[r];
+				int[] cell = (int[])checkSet[r];
 
-				if(!(scannedTiles.Contains(tiles[pairmoe[0],pairmoe[1]])))
+				if(!(scannedTiles.Contains(tiles[cell[0],cell[1]])))
 				{
-					removeResult = checkBoard(pairmoe);
+					removeResult = checkBoard(cell);
 					if(removeResult.Count == 0)
 					{
 						// Entries tried before the loop are dropped, but entry r is kept. The rest
@@ -600,10 +600,10 @@ namespace ncircle
 			int flow = 0;
 			bool isLoop = false;
 			// Two passes happen only when the start tile has id 1: pass one leaves it to the left,
-			// pass two to the right. Any other start tile sets losh to 0, so there is a single
-			// pass.
-			int losh = 2;
-			while(losh > 0)
+			// pass two to the right. Any other start tile sets passesLeft to 0, so there is a
+			// single pass.
+			int passesLeft = 2;
+			while(passesLeft > 0)
 			{
 				result.Clear();
 				
@@ -638,7 +638,7 @@ namespace ncircle
 						//test straight lines
 						if(thisTile == startTile)
 						{
-							if(losh == 2)
+							if(passesLeft == 2)
 							{
 								nextTile[0] = thisTile[0] - 1;
 								nextTile[1] = thisTile[1];
@@ -668,7 +668,7 @@ namespace ncircle
 									startNextTile[1] = thisTile[1] - 1;
 								}
 							}
-							losh--;
+							passesLeft--;
 						}
 						else if(lastTile[0] < thisTile[0])
 						{
@@ -726,7 +726,7 @@ namespace ncircle
 						if(thisTile == startTile)
 						{
 							generatingFlow = true;		//temp value overriden later
-							losh = 0;
+							passesLeft = 0;
 						}
 						else
 						{
@@ -1138,15 +1138,15 @@ namespace ncircle
 		/// </summary>
 		private void moveTimer_Tick()
 		{
-			bool finst = true;
+			bool allLanded = true;
 			foreach(Tile t in moving)
 			{
 				if(!t.moveTile())
 				{
-					finst = false;
+					allLanded = false;
 				}						
 			}
-			if(finst)
+			if(allLanded)
 			{
 				if(controller.GameSound)
 					Sound.PlaySfx(dropSound);
@@ -1290,7 +1290,7 @@ namespace ncircle
 		/// </summary>
 		private void DoPrizes()
 		{
-			bool myBool = true;
+			bool noneEntering = true;
 			ArrayList diePrize = new ArrayList();
 			foreach(Prize p in prizes)
 			{
@@ -1306,7 +1306,7 @@ namespace ncircle
 					}
 					else
 					{
-						myBool = false;
+						noneEntering = false;
 					}
 				}
 			}
@@ -1316,7 +1316,7 @@ namespace ncircle
 				prizes.Remove(p);
 			}
 
-			if(myBool)
+			if(noneEntering)
 			{
 				prizeInMotion = false;
 			}

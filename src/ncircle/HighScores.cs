@@ -53,9 +53,9 @@ namespace ncircle
             Assembly myAssembly = Assembly.GetExecutingAssembly();
             // The background resource is named after displayStatus, for example
             // "ncircle.graphics.highScore_mayhem.png".
-            Bitmap nonHelp = new Bitmap(myAssembly.GetManifestResourceStream("ncircle.graphics." + "highScore_" + displayStatus.ToString() + ".png"));
-            game.grfx.DrawImage(nonHelp, 0, 0);
-            nonHelp.Dispose();
+            Bitmap background = new Bitmap(myAssembly.GetManifestResourceStream("ncircle.graphics." + "highScore_" + displayStatus.ToString() + ".png"));
+            game.grfx.DrawImage(background, 0, 0);
+            background.Dispose();
 
             for (int i = 0; i < scores.Count; i++)
             {
