@@ -107,7 +107,7 @@ namespace ncircle
 			t++;
 			oldY = y;
 			// ease out object movement
-			y =(int) (game.myMath.EaseOutQuart(t, b, c, d));
+			y = game.myMath.EaseOutQuart(t, b, c, d);
 			
 			if(t == d)
 			{

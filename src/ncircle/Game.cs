@@ -393,10 +393,9 @@ namespace ncircle
 			{
 				// the id is set to 1 or 2 randomly - tweak this to vary the probability of occurrance
 				int rand = 15-level < 5  ? 5 : 15-level;	
-				// Math.Ceiling on an int changes nothing, so id is 0 to rand-1 with equal odds. At
-				// level 3 rand is 12, giving id 1 a 1 in 12 chance. From level 10 on rand is 5, so
-				// id 1 and id 2 get 1 in 5 each.
-				id = (int)Math.Ceiling((double)random.Next(rand)); 
+				// id is 0 to rand-1 with equal odds. At level 3 rand is 12, giving id 1 a 1 in 12
+				// chance. From level 10 on rand is 5, so id 1 and id 2 get 1 in 5 each.
+				id = random.Next(rand); 
 				// check for a straight line tile and decrease the probability
 				if(level >= straightTileLevel && j < boardHeight - 1)
 				{
@@ -414,7 +413,7 @@ namespace ncircle
 				}
 				
 				//check that there are not too many groups of straight tiles 
-				if(id == 2 && straightCount < Math.Floor((double)((level-straightTileLevel)/(straightTileIncFactor))) + 2 )
+				if(id == 2 && straightCount < (level-straightTileLevel)/straightTileIncFactor + 2 )
 				{
 					straightCount = (straightCount+1 > maxStraightTiles) ? maxStraightTiles : straightCount + 1;
 				}
@@ -455,7 +454,7 @@ namespace ncircle
 			}
 			
 			//Now get the orientation of the new tile and set orient to a straight line if needed
-			int orient = (id == 0) ? (int)Math.Ceiling((double)random.Next(1,5)) : (int)Math.Ceiling((double)random.Next(1,3));	
+			int orient = (id == 0) ? random.Next(1,5) : random.Next(1,3);	
 
 			//Now create the new Tile
 			tiles[i,j] = new Tile(id,myX,myY,i,j,orient,newSpot != 0,locked,this);
@@ -471,12 +470,12 @@ namespace ncircle
 			int newType = 0;
 			if(level > 3)
 			{
-				newType = (int)Math.Ceiling((double)random.Next(5));
+				newType = random.Next(5);
 				newType = (newType  > 2) ? 0 : newType;
 			}
 			else
 			{
-				newType = (int)Math.Ceiling((double)random.Next(4));
+				newType = random.Next(4);
 				newType = (newType  > 1) ? 0 : newType;
 			}
 
@@ -486,8 +485,8 @@ namespace ncircle
 			// gamePlayHandler adds none at maxPrizes.
 			while(badCoords)
 			{
-				x = (int)Math.Ceiling((double)((random.Next(4))+1)); 		//value 1-4
-				y = (int)Math.Ceiling((double)((random.Next(4))+1));		//value 1-4
+				x = random.Next(4)+1; 		//value 1-4
+				y = random.Next(4)+1;		//value 1-4
 				badCoords = false;
 				foreach(Prize pr in prizes)
 				{
@@ -847,7 +846,7 @@ namespace ncircle
 			int sameIndex = (t1[0] == t2[0]) ? 1 : 0;
 			
 			//get the edge index
-			double mEdge = ((double)t1[sameIndex] + (double)t2[sameIndex])/2.0;
+			double mEdge = (t1[sameIndex] + t2[sameIndex])/2.0;
 
 			foreach(Prize p in prizes)
 			{
@@ -1244,7 +1243,7 @@ namespace ncircle
 				int timeOfDay = Environment.TickCount;
 				// Sleeps the rest of the 40 ms frame, measured from the end of the last sleep, so
 				// the frame's work counts toward it.
-				int haltTime = ((nextFrame + (int)(1000/fps)) - timeOfDay);
+				int haltTime = ((nextFrame + 1000/fps) - timeOfDay);
 				if(haltTime > 0)
 				{
 					Thread.Sleep(haltTime);
@@ -1367,9 +1366,6 @@ namespace ncircle
 		/// </summary>
 		private void DrawLoading()
 		{
-			//get the assembly
-			Assembly.GetExecutingAssembly();
-			
 			// do the loading animation until the g object is ready
             while(loading)
             {

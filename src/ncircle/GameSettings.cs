@@ -64,12 +64,10 @@ namespace ncircle
                 {
                     // bool.Parse throws on "" or on any text other than True/False, and the catch
                     // then leaves GameSound as it was.
-                    bool gameSound = bool.Parse(GetSetting("Audio"));
-                    game.GameSound = gameSound;
+                    game.GameSound = bool.Parse(GetSetting("Audio"));
                 }
                 catch
                 {
-                    bool gameSound = game.GameSound;
                 }
             }
             catch
