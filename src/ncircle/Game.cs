@@ -1826,7 +1826,7 @@ namespace ncircle
 						screenGrab = new GXBitmap(gx.ScreenWidth,gx.ScreenHeight);
 						gx.CaptureScreen(screenGrab);
 						gx.BeginDraw();
-						gx.DrawFilledRect(new Rectangle(3,3,234,234),Color.Black);
+						gx.DrawFilledRect(new Rectangle(topx,topy,boardWidth*spacing,boardHeight*spacing),Color.Black);
 		
 						Assembly assem = Assembly.GetExecutingAssembly();
 						Stream file = assem.GetManifestResourceStream("ncircle.graphics." + tileTheme + ".pause_d.bmp");

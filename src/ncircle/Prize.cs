@@ -55,7 +55,7 @@ namespace ncircle
 			c = newY - b;
 
 			// Source offset of id*30 in the image strip; id 2 gives 60.
-			imgSource = id * 30;
+			imgSource = id * Game.prizeSize;
 			}
 
 		/// <summary>
@@ -115,7 +115,7 @@ namespace ncircle
                     else
                     {
                         vis = true;
-                        imgSource = id * 30;
+                        imgSource = id * Game.prizeSize;
                     }
 
                     if (skullTime > skullOnScreen)

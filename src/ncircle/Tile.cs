@@ -55,7 +55,7 @@ namespace ncircle
             this.immovable = immovable;
 
             game = controller;
-            this.imageSource = new int[2] { this.startPos[id] + ((this.orient - 1) * 39), 0 };
+            this.imageSource = new int[2] { this.startPos[id] + ((this.orient - 1) * Game.tileGameSize), 0 };
 
             if (newTile)
             {
@@ -76,7 +76,7 @@ namespace ncircle
                 if (dir == 0)
                     this.imageSource[1] = 0;
                 else
-                    this.imageSource[1] = 39;
+                    this.imageSource[1] = Game.tileGameSize;
             }
 
             this.orient = newO;
@@ -91,7 +91,7 @@ namespace ncircle
             if (this.tileState != Tile.TileState.removed)
             {
                 this.coords[1] += delta;
-                this.c = this.coords[1] * 39;
+                this.c = this.coords[1] * Game.tileGameSize;
                 this.vel = 0;
                 this.acc = 0;
                 this.tileState = Tile.TileState.moving;
@@ -100,7 +100,7 @@ namespace ncircle
         private void dropIn()
         {
             this.game.moving.Add(this);
-            this.c = this.coords[1] * 39;
+            this.c = this.coords[1] * Game.tileGameSize;
             this.vel = 0;
             this.acc = 0;
             this.tileState = Tile.TileState.moving;
@@ -166,7 +166,7 @@ namespace ncircle
             int newOrient = 0;
             if (mx > my)
             {
-                if (mx + my > 39)
+                if (mx + my > Game.tileGameSize)
                 {
                     dir = 0;
                     this.rot = 0;
@@ -185,7 +185,7 @@ namespace ncircle
             }
             else
             {
-                if (mx + my > 39)
+                if (mx + my > Game.tileGameSize)
                 {
                     dir = 1;
                     this.rot = 0;
@@ -249,11 +249,11 @@ namespace ncircle
         {
             if (this.id < 2)
             {
-                this.imageSource[0] = this.flipState * 39;
+                this.imageSource[0] = this.flipState * Game.tileGameSize;
                 this.flipState += this.flipAdvance;
                 if (this.flipState < -1 || this.flipState > 4)
                 {
-                    this.imageSource = new int[2] { this.startPos[this.id] + ((this.orient - 1) * 39), 0 };
+                    this.imageSource = new int[2] { this.startPos[this.id] + ((this.orient - 1) * Game.tileGameSize), 0 };
                     this.tileState = Tile.TileState.active;
                 }
             }
@@ -264,16 +264,16 @@ namespace ncircle
                 switch (this.orient)
                 {
                     case 1:
-                        this.imageSource[0] = (this.rot == 0) ? 0 : 39;
+                        this.imageSource[0] = (this.rot == 0) ? 0 : Game.tileGameSize;
                         break;
                     case 2:
-                        this.imageSource[0] = (this.rot == 0) ? 39 : 0;
+                        this.imageSource[0] = (this.rot == 0) ? Game.tileGameSize : 0;
                         break;
                 }
                 this.rotState++;
                 if (this.rotState > 1)
                 {
-                    this.imageSource[0] = this.startPos[this.id] + ((this.orient - 1) * 39);
+                    this.imageSource[0] = this.startPos[this.id] + ((this.orient - 1) * Game.tileGameSize);
                     this.tileState = Tile.TileState.active;
                 }
             }
